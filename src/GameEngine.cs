@@ -22,6 +22,40 @@ namespace Inferno
         private const long FinalBossTime = 20000000;
         private const int RobotBumpFrames = 30;
 
+        // Object layer values: 1-16 and 45-48 are robots, 41-44 robot turn marks
+        // (only up, right, down, left), 27-37, 49 and 50 the pickups that count
+        public const int ObjectNone = 0;
+        public const int ObjectKeyRed = 17;
+        public const int ObjectKeyBlue = 18;        // toggles the yellow beams
+        public const int ObjectKeyGreen = 19;
+        public const int ObjectKeyGold = 20;        // toggles the blue beams
+        public const int ObjectPlayerShield = 21;
+        public const int ObjectTime = 22;
+        public const int ObjectSpeedup = 23;
+        public const int ObjectPower = 24;
+        public const int ObjectLaser = 25;
+        public const int ObjectAmmo = 26;
+        public const int ObjectPart1 = 27;
+        public const int ObjectPart2 = 28;
+        public const int ObjectPart3 = 29;
+        public const int ObjectPart4 = 30;
+        public const int ObjectPart5 = 31;
+        public const int ObjectPart6 = 32;
+        public const int ObjectPart7 = 33;
+        public const int ObjectPart8 = 34;
+        public const int ObjectPart9 = 35;
+        public const int ObjectPart10 = 36;
+        public const int ObjectPart11 = 37;
+        public const int ObjectExtraLife1 = 38;
+        public const int ObjectEnergy1 = 39;
+        public const int ObjectEnergy2 = 40;
+        public const int ObjectExplode1 = 41;
+        public const int ObjectExplode2 = 42;
+        public const int ObjectTimeOut1 = 43;
+        public const int ObjectTimeOut2 = 44;
+        public const int ObjectExit2 = 49;
+        public const int ObjectExtraLife2 = 50;
+
         private enum MenuPosition
         {
             ReturnToGame = 0,
