@@ -363,7 +363,7 @@ namespace Inferno
             // Only allow setting of SignedOut state (from another thread),
             // as we don't want to reset the game menu to PreLoad as this
             // is building up content on another thread
-            if(state == MenuState.SignedOut && this.menuState != MenuState.PreLoad)
+            if(state != MenuState.SignedOut || this.menuState != MenuState.PreLoad)
                 this.menuState = state;
         }
 
