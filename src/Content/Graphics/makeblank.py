@@ -1,8 +1,9 @@
 #!/usr/bin/python3
 # Writes the blank (transparent) placeholder PNGs for the screens' art, sized for the
 # layout code that steps by or centres on them (the Tiles, Fonts and Panel sheets are made elsewhere).
+# The A, B, X and Y buttons carry their letter: passcodes are shown as rows of them.
 import os
-from PIL import Image
+from PIL import Image, ImageDraw, ImageFont
 
 SIZES = {
     "TitleScreen": (640, 512),   # stretched between the tickers
@@ -29,3 +30,13 @@ for name, size in SIZES.items():
     path = os.path.join(here, name + ".png")
     os.makedirs(os.path.dirname(path), exist_ok=True)
     Image.new("LA", size).save(path, optimize=True)
+
+FONT = "/usr/share/fonts/truetype/dejavu/DejaVuSansMono-Bold.ttf"
+COLOURS = {"A": (40, 170, 40), "B": (200, 40, 40), "X": (40, 80, 220), "Y": (210, 180, 0)}
+for kind, size in (("Game", 22), ("Menu", 32)):
+    for letter, colour in COLOURS.items():
+        button = Image.new("RGBA", (size, size))
+        draw = ImageDraw.Draw(button)
+        draw.ellipse((0, 0, size - 1, size - 1), fill=colour)
+        draw.text((size / 2, size / 2), letter, font=ImageFont.truetype(FONT, size * 2 // 3), fill="white", anchor="mm")
+        button.save(os.path.join(here, "Buttons", kind + letter + ".png"), optimize=True)
