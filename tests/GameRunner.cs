@@ -90,5 +90,19 @@ namespace Inferno.Tests
             keys.Clear();
             Game.Dispose();
         }
+
+        /// <summary>Holds the keys down until the condition holds, failing after the limit</summary>
+        public void HoldUntil(Func<bool> condition, int limit, params Keys[] held)
+        {
+            keys.AddRange(held);
+            try
+            {
+                Until(condition, limit);
+            }
+            finally
+            {
+                keys.Clear();
+            }
+        }
     }
 }
