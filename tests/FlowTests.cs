@@ -30,17 +30,6 @@ namespace Inferno.Tests
             return GameRunner.Get<T>(target, field);
         }
 
-        /// <summary>
-        /// A game that runs one update of 1/60 s a frame, however long the frame took,
-        /// so that no screen between two frames goes unseen
-        /// </summary>
-        static GameRunner Run(string storageFolder = null)
-        {
-            GameRunner run = new GameRunner(storageFolder);
-            run.Game.MaxElapsedTime = run.Game.TargetElapsedTime;
-            return run;
-        }
-
         /// <summary>Pages through the level start screen with Enter until the area is played</summary>
         static void EnterArea(GameRunner run)
         {
@@ -91,7 +80,7 @@ namespace Inferno.Tests
         [Fact]
         public void LevelEndCountsUpTheBonusEnterSkipsItAndEnterGoesOnToTheNextArea()
         {
-            using (GameRunner run = Run())
+            using (GameRunner run = new GameRunner())
             {
                 StartGame(run);
                 Player player = run.Game.gameEngine.Player;
@@ -123,7 +112,7 @@ namespace Inferno.Tests
         [Fact]
         public void TheLastAreaLeadsToTheBonusLevelWhoseEndShowsThePasscodeAndUnlocksTheNextZone()
         {
-            using (GameRunner run = Run())
+            using (GameRunner run = new GameRunner())
             {
                 StartGame(run, 2);
                 GameRunner.Set(run.Game.gameEngine, "lavaCount", 0);
@@ -164,7 +153,7 @@ namespace Inferno.Tests
             Guide.IsTrialMode = false;
             try
             {
-                using (GameRunner run = Run())
+                using (GameRunner run = new GameRunner())
                 {
                     StartZone(run, 4);
                     Player player = run.Game.gameEngine.Player;
@@ -211,7 +200,7 @@ namespace Inferno.Tests
             Guide.IsTrialMode = false;
             try
             {
-                using (GameRunner run = Run())
+                using (GameRunner run = new GameRunner())
                 {
                     StartZone(run, 4);
                     run.Game.CheatMode = true;
@@ -258,7 +247,7 @@ namespace Inferno.Tests
         {
             string folder;
             string name = Environment.UserName.ToUpper().PadRight(13, '.').Substring(0, 13);
-            using (GameRunner run = Run())
+            using (GameRunner run = new GameRunner())
             {
                 folder = run.StorageFolder;
                 StartGame(run, 2);
@@ -279,7 +268,7 @@ namespace Inferno.Tests
                 run.Until(() => Menu(run) == MenuScreen.MenuState.MenuScreen, 300);
             }
 
-            using (GameRunner run = Run(folder))
+            using (GameRunner run = new GameRunner(folder))
             {
                 run.StartToMenu();
                 run.Frames(30);
@@ -296,7 +285,7 @@ namespace Inferno.Tests
         [Fact]
         public void EachScreenPlaysItsTuneAndEventsTheirSoundsUnlessTheSettingsTurnThemOff()
         {
-            using (GameRunner run = Run())
+            using (GameRunner run = new GameRunner())
             {
                 run.StartToMenu();
                 Assert.Equal("TitleMusic", Tune(run).Name);
@@ -353,7 +342,7 @@ namespace Inferno.Tests
         [Fact]
         public void ExitToMainMenuShowsMissionAbortedThenTheMenu()
         {
-            using (GameRunner run = Run())
+            using (GameRunner run = new GameRunner())
             {
                 StartGame(run);
                 run.Press(Keys.F1);
@@ -373,7 +362,7 @@ namespace Inferno.Tests
         [Fact]
         public void RunningOutOfTimeCostsAnArmourLayerAndRestartsTheAreaUntilNoneIsLeft()
         {
-            using (GameRunner run = Run())
+            using (GameRunner run = new GameRunner())
             {
                 StartGame(run);
                 Player player = run.Game.gameEngine.Player;
@@ -402,7 +391,7 @@ namespace Inferno.Tests
             Guide.IsTrialMode = false;
             try
             {
-                using (GameRunner run = Run())
+                using (GameRunner run = new GameRunner())
                 {
                     // Zone 3's one-way gun at (4, 2) fires down the track below it
                     StartZone(run, 2);
@@ -430,7 +419,7 @@ namespace Inferno.Tests
         [Fact]
         public void EveryZoneLoadsWithTheMapsTheJobsNeed()
         {
-            using (GameRunner run = Run())
+            using (GameRunner run = new GameRunner())
             {
                 InfernoZoneData[] zones = run.Game.zoneData;
                 Assert.Equal(5, zones.Length);

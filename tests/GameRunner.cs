@@ -33,6 +33,8 @@ namespace Inferno.Tests
                 .GetType("Microsoft.Xna.Framework.Audio.OpenALSoundController")
                 .GetMethod("EnsureInitialized").Invoke(null, null);
             Game = new GameMain();
+            // One update of 1/60 s a frame, however long the frame took
+            Game.MaxElapsedTime = Game.TargetElapsedTime;
             Game.RunOneFrame();
             keys.Clear();
         }

@@ -45,7 +45,6 @@ namespace Inferno.Tests
             {
                 Guide.IsTrialMode = true;
             }
-            run.Game.IsFixedTimeStep = false;   // one update a frame: no tile is skipped between checks
             return run;
         }
 
