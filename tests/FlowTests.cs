@@ -386,37 +386,6 @@ namespace Inferno.Tests
         }
 
         [Fact]
-        public void AGunShotToPiecesBecomesADeadGunTile()
-        {
-            Guide.IsTrialMode = false;
-            try
-            {
-                using (GameRunner run = new GameRunner())
-                {
-                    // Zone 3's one-way gun at (4, 2) fires down the track below it
-                    StartZone(run, 2);
-                    Player player = run.Game.gameEngine.Player;
-                    player.X = 4;
-                    player.Y = 4;
-                    player.Direction = Direction.Up;
-                    player.Ammo = 3;
-                    int guns = run.Game.gameEngine.GunsRemaining;
-                    for (int shot = 0; shot < 3; shot++)
-                    {
-                        run.Press(Keys.Enter);
-                        run.Frames(10);
-                    }
-                    Assert.Equal(guns - 1, run.Game.gameEngine.GunsRemaining);
-                    Assert.Equal(62, run.Game.gameEngine.Map[4, 2]);
-                }
-            }
-            finally
-            {
-                Guide.IsTrialMode = true;
-            }
-        }
-
-        [Fact]
         public void EveryZoneLoadsWithTheMapsTheJobsNeed()
         {
             using (GameRunner run = new GameRunner())

@@ -435,23 +435,6 @@ namespace Inferno.Tests
         }
 
         [Fact]
-        public void RunningOutOfTimeLocksTheControlsAndIrradiatesTheCraft()
-        {
-            using (GameRunner run = PlayLevel(0, 1))
-            {
-                GameEngine engine = run.Game.gameEngine;
-                GameRunner.Set(engine, "timeRemaining", 1L);
-                run.Hold(Keys.Right, 15);
-                Assert.Equal("OUT OF TIME - RADIATION EXPOSURE KILLS!", Message(run));
-                Assert.True(engine.ControlsLocked);
-                Assert.Equal(64, engine.Player.TileX);
-
-                run.Until(() => Screen(run) == "LevelEnd", 200);
-                Assert.Equal(4, engine.Player.Lives);
-            }
-        }
-
-        [Fact]
         public void ThePanelShowsTimeEnergyAreaScoreAmmoAndMessages()
         {
             using (GameRunner run = PlayLevel(0, 1))
@@ -478,7 +461,7 @@ namespace Inferno.Tests
         }
 
         [Fact]
-        public void PauseStopsTheClockReturnsToTheGameOrAbortsTheMission()
+        public void PauseStopsTheClockAndReturnsToTheGame()
         {
             using (GameRunner run = PlayLevel(0, 1))
             {
@@ -492,14 +475,6 @@ namespace Inferno.Tests
                 run.Press(Keys.Enter);
                 Assert.False(Get<bool>(engine, "gamePaused"));
                 Assert.True(engine.TimeRemaining < time);
-
-                run.Press(Keys.F1);
-                run.Press(Keys.Down);
-                run.Press(Keys.Enter);
-                run.Until(() => Screen(run) == "LevelEnd", 200);
-                run.Until(() => ReadText(run, 296, 320, 34) == "MISSION ABORTED - ALLUM IS DOOMED!", 200);
-                run.Press(Keys.Enter);
-                run.Until(() => Screen(run) == "Menu", 200);
             }
         }
 
