@@ -101,7 +101,6 @@ namespace Inferno
         void Hit(GameTime gameTime)
         {
             game.gameEngine.AddExplosion(gameTime, 2, drawX - 8, drawY - 8);
-            velocityX = velocityY = 0;
             lifetime = 0;
         }
 

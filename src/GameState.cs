@@ -154,9 +154,7 @@ namespace Inferno
             {
                 case Screen.Loading:
                     // The content is loaded: go on to the menu
-                    nextScreen = Screen.Menu;
-                    shuttingDown = true;
-                    ShutdownComplete();
+                    ChangeScreen(Screen.Menu);
                     break;
                 case Screen.Menu:
                     game.menuScreen.Update(gameTime);

@@ -182,10 +182,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         private static IAsyncResult Show(object answer, AsyncCallback callback, object state)
         {
             visibleUpdates = 2;
-            IAsyncResult result = new CompletedResult(answer, state);
-            if (callback != null)
-                callback(result);
-            return result;
+            return CompletedResult.Complete(answer, callback, state);
         }
 
         /// <summary>
@@ -262,6 +259,17 @@ namespace Microsoft.Xna.Framework.GamerServices
         {
             Answer = answer;
             AsyncState = state;
+        }
+
+        /// <summary>
+        /// A completed operation, handed to its callback at once
+        /// </summary>
+        public static IAsyncResult Complete(object answer, AsyncCallback callback, object state)
+        {
+            IAsyncResult result = new CompletedResult(answer, state);
+            if (callback != null)
+                callback(result);
+            return result;
         }
 
         public object Answer { get; private set; }

@@ -39,10 +39,7 @@ namespace Microsoft.Xna.Framework.Storage
             string root = Environment.GetEnvironmentVariable("INFERNO_STORAGE");
             if (string.IsNullOrEmpty(root))
                 root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Inferno");
-            IAsyncResult result = new CompletedResult(new StorageDevice(root), state);
-            if (callback != null)
-                callback(result);
-            return result;
+            return CompletedResult.Complete(new StorageDevice(root), callback, state);
         }
 
         public static StorageDevice EndShowSelector(IAsyncResult result)
@@ -54,10 +51,7 @@ namespace Microsoft.Xna.Framework.Storage
         {
             string path = Path.Combine(root, displayName);
             Directory.CreateDirectory(path);
-            IAsyncResult result = new CompletedResult(new StorageContainer(path), state);
-            if (callback != null)
-                callback(result);
-            return result;
+            return CompletedResult.Complete(new StorageContainer(path), callback, state);
         }
 
         public StorageContainer EndOpenContainer(IAsyncResult result)

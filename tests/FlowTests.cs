@@ -15,16 +15,6 @@ namespace Inferno.Tests
     /// </summary>
     public class FlowTests
     {
-        static string Screen(GameRunner run)
-        {
-            return GameRunner.Get<object>(run.Game.gameState, "screen").ToString();
-        }
-
-        static MenuScreen.MenuState Menu(GameRunner run)
-        {
-            return GameRunner.Get<MenuScreen.MenuState>(run.Game.menuScreen, "menuState");
-        }
-
         static T Get<T>(object target, string field)
         {
             return GameRunner.Get<T>(target, field);
@@ -33,10 +23,10 @@ namespace Inferno.Tests
         /// <summary>Pages through the level start screen with Enter until the area is played</summary>
         static void EnterArea(GameRunner run)
         {
-            run.Until(() => Screen(run) == "LevelStart");
+            run.Until(() => run.Screen() == "LevelStart");
             while (!Get<bool>(run.Game.levelStart, "shuttingDown"))
                 run.Press(Keys.Enter);
-            run.Until(() => Screen(run) == "Game");
+            run.Until(() => run.Screen() == "Game");
             run.Frames(1);
         }
 
@@ -45,7 +35,7 @@ namespace Inferno.Tests
         {
             run.StartToMenu();
             run.Press(Keys.Enter);
-            run.Until(() => Screen(run) == "LevelStart");
+            run.Until(() => run.Screen() == "LevelStart");
             if (area != 1)
                 GameRunner.Set(run.Game.levelStart, "level", area);
             EnterArea(run);
@@ -88,7 +78,7 @@ namespace Inferno.Tests
                 GameRunner.Set(run.Game.gameEngine, "lavaCount", 0);
                 player.X = 10;
                 run.Hold(Keys.Right, 10);
-                run.Until(() => Screen(run) == "LevelEnd");
+                run.Until(() => run.Screen() == "LevelEnd");
 
                 int scoreBefore = player.Score;
                 int[] scores = Get<int[]>(run.Game.levelEnd, "scores");
@@ -103,7 +93,7 @@ namespace Inferno.Tests
                 Assert.Equal(scoreBefore + scores.Sum(), player.Score);
 
                 run.Press(Keys.Enter);
-                run.Until(() => Screen(run) == "LevelStart");
+                run.Until(() => run.Screen() == "LevelStart");
                 Assert.Equal(0, Get<int>(run.Game.levelStart, "zone"));
                 Assert.Equal(2, Get<int>(run.Game.levelStart, "level"));
             }
@@ -118,10 +108,10 @@ namespace Inferno.Tests
                 GameRunner.Set(run.Game.gameEngine, "lavaCount", 0);
                 run.Game.gameEngine.Player.X = 17;
                 run.Hold(Keys.Right, 10);
-                run.Until(() => Screen(run) == "LevelEnd");
+                run.Until(() => run.Screen() == "LevelEnd");
                 run.Press(Keys.Enter);
                 run.Press(Keys.Enter);
-                run.Until(() => Screen(run) == "LevelStart");
+                run.Until(() => run.Screen() == "LevelStart");
                 Assert.Equal(99, Get<int>(run.Game.levelStart, "level"));
 
                 // The bonus level: its time runs; every part but the one beside the start taken
@@ -133,13 +123,13 @@ namespace Inferno.Tests
                 GameRunner.Set(run.Game.gameEngine, "pickupTotal", 1);
                 run.Hold(Keys.Right, 30);
                 Assert.True(run.Game.gameEngine.TimeRemaining < time);
-                run.Until(() => Screen(run) == "LevelEnd");
+                run.Until(() => run.Screen() == "LevelEnd");
                 run.Until(() => Get<int>(run.Game.levelEnd, "t") == 6);     // the passcode is drawn
 
                 Assert.False(run.Game.storageManager.PlayerData.zonesAvailable[1]);
                 run.Press(Keys.Enter);
                 Assert.True(run.Game.storageManager.PlayerData.zonesAvailable[1]);
-                run.Until(() => Screen(run) == "LevelStart");
+                run.Until(() => run.Screen() == "LevelStart");
                 Assert.Equal(1, Get<int>(run.Game.levelStart, "zone"));
                 Assert.Equal(0, Get<int>(run.Game.levelStart, "level"));
                 string saved = File.ReadAllText(Path.Combine(run.StorageFolder, "Inferno", Gamer.SignedInGamers[0].Gamertag + ".xml"));
@@ -183,7 +173,7 @@ namespace Inferno.Tests
                     run.Until(() =>
                     {
                         whitest = Math.Max(whitest, Get<int>(run.Game.whiten, "whitenTick"));
-                        return Screen(run) == "Ending";
+                        return run.Screen() == "Ending";
                     });
                     Assert.Equal(48, whitest);
                 }
@@ -212,7 +202,7 @@ namespace Inferno.Tests
                     run.Until(() =>
                     {
                         run.Game.SuppressDraw();
-                        return Screen(run) == "Ending" && Get<int>(run.Game.whiten, "whitenTick") == 0;
+                        return run.Screen() == "Ending" && Get<int>(run.Game.whiten, "whitenTick") == 0;
                     });
 
                     GameComplete ending = run.Game.gameComplete;
@@ -231,9 +221,9 @@ namespace Inferno.Tests
                     run.Press(Keys.Enter);
                     Assert.Equal(7, Get<int>(ending, "screen"));    // the closing text
                     run.Press(Keys.Enter);
-                    Assert.Equal(MenuScreen.MenuState.EnterHighscore, Menu(run));
-                    run.Until(() => Screen(run) == "Menu");
-                    run.Until(() => Menu(run) == MenuScreen.MenuState.MenuScreen);
+                    Assert.Equal(MenuScreen.MenuState.EnterHighscore, run.MenuState());
+                    run.Until(() => run.Screen() == "Menu");
+                    run.Until(() => run.MenuState() == MenuScreen.MenuState.MenuScreen);
                 }
             }
             finally
@@ -256,16 +246,16 @@ namespace Inferno.Tests
                 player.ShieldTime = 0;
                 GameRunner.Set(player, "score", 20000);
                 run.Hold(Keys.Right, 60);                           // into the red security beam
-                run.Until(() => Screen(run) == "LevelEnd");
+                run.Until(() => run.Screen() == "LevelEnd");
                 Assert.Equal(0, player.Lives);                      // CRAFT DESTROYED, GAME OVER
 
                 run.Press(Keys.Enter);
-                run.Until(() => Screen(run) == "Menu");
-                Assert.Equal(MenuScreen.MenuState.EnterHighscore, Menu(run));
+                run.Until(() => run.Screen() == "Menu");
+                Assert.Equal(MenuScreen.MenuState.EnterHighscore, run.MenuState());
                 run.Until(() => Get<bool>(run.Game.menuScreen, "waitDisplayHighscore"));   // saved, flashing
                 Assert.Equal(6, Get<int>(run.Game.menuScreen, "highscorePos"));
                 Assert.Contains(name, File.ReadAllText(Path.Combine(folder, "Inferno", "highscores.xml")));
-                run.Until(() => Menu(run) == MenuScreen.MenuState.MenuScreen, 300);
+                run.Until(() => run.MenuState() == MenuScreen.MenuState.MenuScreen, 300);
             }
 
             using (GameRunner run = new GameRunner(folder))
@@ -275,7 +265,7 @@ namespace Inferno.Tests
                 for (int i = 0; i < 3; i++)
                     run.Press(Keys.Down);
                 run.Press(Keys.Enter);                              // HIGHSCORES
-                run.Until(() => Menu(run) == MenuScreen.MenuState.Highscores && run.Game.storageManager.LoadedHighscores);
+                run.Until(() => run.MenuState() == MenuScreen.MenuState.Highscores && run.Game.storageManager.LoadedHighscores);
                 Assert.Equal(name, run.Game.storageManager.Highscores.names[6]);
                 Assert.Equal(20000, run.Game.storageManager.Highscores.scores[6]);
                 Assert.Equal(10000, run.Game.storageManager.Highscores.scores[7]);
@@ -291,13 +281,13 @@ namespace Inferno.Tests
                 Assert.Equal("TitleMusic", Tune(run).Name);
                 Assert.True(Tune(run).IsPlaying);
                 run.Press(Keys.Enter);
-                run.Until(() => Screen(run) == "LevelStart");
+                run.Until(() => run.Screen() == "LevelStart");
                 Assert.Equal("Zone1Intro", Tune(run).Name);
                 Assert.True(Tune(run).IsPlaying);
                 while (!Get<bool>(run.Game.levelStart, "shuttingDown"))
                     run.Press(Keys.Enter);
                 HashSet<string> heard = new HashSet<string>();
-                run.Until(() => { heard.UnionWith(Cues(run)); return Screen(run) == "Game"; });
+                run.Until(() => { heard.UnionWith(Cues(run)); return run.Screen() == "Game"; });
                 Assert.Contains("Teleport", heard);
                 Assert.Equal("Zone1Music", Tune(run).Name);
                 Assert.True(Tune(run).IsPlaying);
@@ -307,10 +297,10 @@ namespace Inferno.Tests
                 Assert.True(Tune(run).IsPaused);
                 run.Press(Keys.Down);
                 run.Press(Keys.Enter);
-                run.Until(() => Screen(run) == "LevelEnd");
+                run.Until(() => run.Screen() == "LevelEnd");
                 Assert.Equal("GameOver", Tune(run).Name);
                 run.Press(Keys.Enter);
-                run.Until(() => Menu(run) == MenuScreen.MenuState.MenuScreen && Screen(run) == "Menu");
+                run.Until(() => run.MenuState() == MenuScreen.MenuState.MenuScreen && run.Screen() == "Menu");
                 Assert.Equal("TitleMusic", Tune(run).Name);
 
                 // SETTINGS: sound off, music off
@@ -327,13 +317,13 @@ namespace Inferno.Tests
                 run.Press(Keys.Up);
                 run.Press(Keys.Up);
                 run.Press(Keys.Enter);
-                run.Until(() => Screen(run) == "LevelStart");
+                run.Until(() => run.Screen() == "LevelStart");
                 Assert.Equal("Zone1Intro", Tune(run).Name);
                 Assert.False(Tune(run).IsPlaying);
                 while (!Get<bool>(run.Game.levelStart, "shuttingDown"))
                     run.Press(Keys.Enter);
                 heard.Clear();
-                run.Until(() => { heard.UnionWith(Cues(run)); return Screen(run) == "Game"; });
+                run.Until(() => { heard.UnionWith(Cues(run)); return run.Screen() == "Game"; });
                 Assert.Empty(heard);
                 Assert.False(Tune(run).IsPlaying);
             }
@@ -348,14 +338,14 @@ namespace Inferno.Tests
                 run.Press(Keys.F1);
                 run.Press(Keys.Down);
                 run.Press(Keys.Enter);                              // EXIT TO MAIN MENU
-                run.Until(() => Screen(run) == "LevelEnd");
+                run.Until(() => run.Screen() == "LevelEnd");
                 Assert.Equal(-1, Get<int>(run.Game.levelEnd, "zone"));
                 run.Until(() => Get<int>(run.Game.levelEnd, "t") == 6);     // MISSION ABORTED drawn
 
                 run.Press(Keys.Enter);
-                Assert.Equal(MenuScreen.MenuState.EnterHighscore, Menu(run));
-                run.Until(() => Screen(run) == "Menu");
-                run.Until(() => Menu(run) == MenuScreen.MenuState.MenuScreen);   // 0 does not make the table
+                Assert.Equal(MenuScreen.MenuState.EnterHighscore, run.MenuState());
+                run.Until(() => run.Screen() == "Menu");
+                run.Until(() => run.MenuState() == MenuScreen.MenuState.MenuScreen);   // 0 does not make the table
             }
         }
 
@@ -367,21 +357,21 @@ namespace Inferno.Tests
                 StartGame(run);
                 Player player = run.Game.gameEngine.Player;
                 GameRunner.Set(run.Game.gameEngine, "timeRemaining", 1L);
-                run.Until(() => Screen(run) == "LevelEnd");
+                run.Until(() => run.Screen() == "LevelEnd");
                 Assert.Equal(4, player.Lives);                      // ARMOUR LAYER IRRADIATED - RESTART!
                 run.Press(Keys.Enter);
-                run.Until(() => Screen(run) == "LevelStart");
+                run.Until(() => run.Screen() == "LevelStart");
                 Assert.Equal(0, Get<int>(run.Game.levelStart, "zone"));
                 Assert.Equal(1, Get<int>(run.Game.levelStart, "level"));
 
                 player.Lives = 1;
                 EnterArea(run);
                 GameRunner.Set(run.Game.gameEngine, "timeRemaining", 1L);
-                run.Until(() => Screen(run) == "LevelEnd");
+                run.Until(() => run.Screen() == "LevelEnd");
                 Assert.Equal(0, player.Lives);                      // CRAFT IRRADIATED, GAME OVER
                 run.Press(Keys.Enter);
-                Assert.Equal(MenuScreen.MenuState.EnterHighscore, Menu(run));
-                run.Until(() => Screen(run) == "Menu");
+                Assert.Equal(MenuScreen.MenuState.EnterHighscore, run.MenuState());
+                run.Until(() => run.Screen() == "Menu");
             }
         }
 

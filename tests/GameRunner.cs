@@ -16,7 +16,8 @@ namespace Inferno.Tests
     /// </summary>
     public class GameRunner : IDisposable
     {
-        private static List<Keys> keys
+        /// <summary>The keys held down now</summary>
+        public static List<Keys> HeldKeys
         {
             get { return (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); }
         }
@@ -36,7 +37,7 @@ namespace Inferno.Tests
             // One update of 1/60 s a frame, however long the frame took
             Game.MaxElapsedTime = Game.TargetElapsedTime;
             Game.RunOneFrame();
-            keys.Clear();
+            HeldKeys.Clear();
         }
 
         public void Frames(int count)
@@ -48,24 +49,35 @@ namespace Inferno.Tests
         /// <summary>Holds the keys down for one frame, then lets go for one</summary>
         public void Press(params Keys[] pressed)
         {
-            keys.AddRange(pressed);
+            HeldKeys.AddRange(pressed);
             Game.RunOneFrame();
-            keys.Clear();
+            HeldKeys.Clear();
             Game.RunOneFrame();
         }
 
         public void Hold(Keys key, int frames)
         {
-            keys.Add(key);
+            HeldKeys.Add(key);
             Frames(frames);
-            keys.Remove(key);
+            HeldKeys.Remove(key);
         }
 
         /// <summary>Presses Enter on PRESS START and waits for the main menu</summary>
         public void StartToMenu()
         {
             Press(Keys.Enter);
-            Until(() => Get<MenuScreen.MenuState>(Game.menuScreen, "menuState") == MenuScreen.MenuState.MenuScreen);
+            Until(() => MenuState() == MenuScreen.MenuState.MenuScreen);
+        }
+
+        /// <summary>The screen GameState shows</summary>
+        public string Screen()
+        {
+            return Get<object>(Game.gameState, "screen").ToString();
+        }
+
+        public MenuScreen.MenuState MenuState()
+        {
+            return Get<MenuScreen.MenuState>(Game.menuScreen, "menuState");
         }
 
         /// <summary>Runs frames until the condition holds, failing after the limit</summary>
@@ -89,21 +101,21 @@ namespace Inferno.Tests
 
         public void Dispose()
         {
-            keys.Clear();
+            HeldKeys.Clear();
             Game.Dispose();
         }
 
         /// <summary>Holds the keys down until the condition holds, failing after the limit</summary>
         public void HoldUntil(Func<bool> condition, int limit, params Keys[] held)
         {
-            keys.AddRange(held);
+            HeldKeys.AddRange(held);
             try
             {
                 Until(condition, limit);
             }
             finally
             {
-                keys.Clear();
+                HeldKeys.Clear();
             }
         }
     }

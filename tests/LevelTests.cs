@@ -19,11 +19,6 @@ namespace Inferno.Tests
             return GameRunner.Get<T>(target, field);
         }
 
-        private static string Screen(GameRunner run)
-        {
-            return Get<object>(run.Game.gameState, "screen").ToString();
-        }
-
         /// <summary>
         /// Reaches an area as the menu and the level start screen do (the trial lifted for it)
         /// </summary>
@@ -37,9 +32,9 @@ namespace Inferno.Tests
                 run.Game.gameEngine.Player = new Player(run.Game);
                 run.Game.levelStart.SetLevel(zone, level);
                 run.Game.gameState.SetState(GameState.State.Play);
-                run.Until(() => Screen(run) == "LevelStart");
+                run.Until(() => run.Screen() == "LevelStart");
                 run.Press(Keys.Enter);
-                run.Until(() => Screen(run) == "Game");
+                run.Until(() => run.Screen() == "Game");
             }
             finally
             {
@@ -126,7 +121,7 @@ namespace Inferno.Tests
             {
                 run.StartToMenu();
                 run.Press(Keys.Enter);
-                run.Until(() => Screen(run) == "LevelStart" && Get<int>(run.Game.levelStart, "t") == 1);
+                run.Until(() => run.Screen() == "LevelStart" && Get<int>(run.Game.levelStart, "t") == 1);
                 Assert.Equal("ALLUM POWER PLANT - EMERGENCY", ReadText(run, 84, 84, 29));
 
                 run.Press(Keys.Enter);
@@ -139,7 +134,7 @@ namespace Inferno.Tests
                 Assert.Equal("GET READY!", ReadText(run, 280, 296, 10));
 
                 run.Press(Keys.Enter);
-                run.Until(() => Screen(run) == "Game");
+                run.Until(() => run.Screen() == "Game");
                 Assert.Equal(0, run.Game.gameEngine.Zone);
                 Assert.Equal(1, run.Game.gameEngine.Level);
             }
@@ -171,7 +166,7 @@ namespace Inferno.Tests
                 run.HoldUntil(() => engine.ExitOpen, 200, Keys.Right);
                 Assert.Equal(0, LavaCount(run));
                 Assert.Equal(100 + 3 * 5, player.Score);
-                run.HoldUntil(() => Screen(run) == "LevelEnd", 300, Keys.Right);
+                run.HoldUntil(() => run.Screen() == "LevelEnd", 300, Keys.Right);
                 Assert.Equal(engine.ExitX, player.X);
                 Assert.True(engine.TimeRemaining < time);
                 Assert.Equal(1, Get<int>(run.Game.levelEnd, "level"));
@@ -204,7 +199,7 @@ namespace Inferno.Tests
                 Assert.Equal(-1, engine.ExitX);
                 GameRunner.Set(engine.Player, "pickupCount", engine.PickupTotal - 1);
 
-                run.HoldUntil(() => Screen(run) == "LevelEnd", 400, Keys.Down);
+                run.HoldUntil(() => run.Screen() == "LevelEnd", 400, Keys.Down);
                 Assert.Equal(1, LavaCount(run));
                 Assert.Equal(3, Get<int>(run.Game.levelEnd, "zone"));
             }
@@ -429,7 +424,7 @@ namespace Inferno.Tests
                 player.Lives = 1;
                 player.ShieldTime = 0;
                 run.HoldUntil(() => player.Lives == 0, 200, Keys.Right);
-                run.Until(() => Screen(run) == "LevelEnd", 200);
+                run.Until(() => run.Screen() == "LevelEnd", 200);
                 Assert.Equal(0, Get<int>(run.Game.levelEnd, "lives"));
             }
         }

@@ -36,53 +36,17 @@ namespace Inferno.Tests
             }
         }
 
-        private static List<Keys> held
-        {
-            get { return (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); }
-        }
-
-        private static TimeSpan Clock(GameRunner run)
-        {
-            return ((GameTime)typeof(Game).GetField("_gameTime", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(run.Game)).TotalGameTime;
-        }
-
-        /// <summary>
-        /// Keeps the key down until the game's clock has run on by the milliseconds,
-        /// a frame of one update at a time (no catching up on time the test took)
-        /// </summary>
-        private static void HoldFor(GameRunner run, Keys key, int milliseconds)
-        {
-            TimeSpan end = Clock(run) + TimeSpan.FromMilliseconds(milliseconds);
-            held.Add(key);
-            while (Clock(run) < end)
-            {
-                run.Game.ResetElapsedTime();
-                run.Game.RunOneFrame();
-            }
-            held.Remove(key);
-        }
-
         /// <summary>Types a passcode, letter by letter, keeping any held keys down</summary>
         private static void Type(GameRunner run, string code)
         {
             foreach (char letter in code)
             {
                 Keys key = (Keys)Enum.Parse(typeof(Keys), letter.ToString());
-                held.Add(key);
+                GameRunner.HeldKeys.Add(key);
                 run.Frames(1);
-                held.Remove(key);
+                GameRunner.HeldKeys.Remove(key);
                 run.Frames(1);
             }
-        }
-
-        private static MenuScreen.MenuState State(GameRunner run)
-        {
-            return GameRunner.Get<MenuScreen.MenuState>(run.Game.menuScreen, "menuState");
-        }
-
-        private static string Screen(GameRunner run)
-        {
-            return GameRunner.Get<object>(run.Game.gameState, "screen").ToString();
         }
 
         private static string Access(GameRunner run)
@@ -117,12 +81,12 @@ namespace Inferno.Tests
             ToMenu(run);
             run.Press(Keys.Down);
             run.Press(Keys.Enter);
-            Assert.Equal(MenuScreen.MenuState.SelectZone, State(run));
+            Assert.Equal(MenuScreen.MenuState.SelectZone, run.MenuState());
         }
 
         private static void UntilLevelStartFadedIn(GameRunner run)
         {
-            run.Until(() => Screen(run) == "LevelStart" && GameRunner.Get<int>(run.Game.levelStart, "t") <= 3);
+            run.Until(() => run.Screen() == "LevelStart" && GameRunner.Get<int>(run.Game.levelStart, "t") <= 3);
         }
 
         [Fact]
@@ -134,15 +98,15 @@ namespace Inferno.Tests
                 run.Press(Keys.Down);
                 Assert.Equal(1, Position(run));
                 run.Press(Keys.Enter);
-                Assert.Equal(MenuScreen.MenuState.SelectZone, State(run));
+                Assert.Equal(MenuScreen.MenuState.SelectZone, run.MenuState());
                 run.Press(Keys.Back);
-                Assert.Equal(MenuScreen.MenuState.MenuScreen, State(run));
+                Assert.Equal(MenuScreen.MenuState.MenuScreen, run.MenuState());
 
                 // Held down: one step at once, none more before half a second
-                HoldFor(run, Keys.Down, 300);
+                run.Hold(Keys.Down, 18);
                 Assert.Equal(2, Position(run));
                 // then one every eighth of a second (at 0.5, 0.625, 0.75 s)
-                HoldFor(run, Keys.Down, 500);
+                run.Hold(Keys.Down, 30);
                 Assert.InRange(Position(run), 4, 7);
             }
         }
@@ -177,21 +141,21 @@ namespace Inferno.Tests
             {
                 ToSelectZone(run);
                 run.Press(Keys.X);
-                Assert.Equal(MenuScreen.MenuState.EnterPassword, State(run));
+                Assert.Equal(MenuScreen.MenuState.EnterPassword, run.MenuState());
                 run.Press(Keys.B);
-                Assert.Equal(MenuScreen.MenuState.SelectZone, State(run));
+                Assert.Equal(MenuScreen.MenuState.SelectZone, run.MenuState());
                 run.Press(Keys.B);
-                Assert.Equal(MenuScreen.MenuState.MenuScreen, State(run));
+                Assert.Equal(MenuScreen.MenuState.MenuScreen, run.MenuState());
 
                 run.Press(Keys.Enter);
                 run.Press(Keys.Down);
                 run.Press(Keys.Enter); // zone 2 is locked
-                Assert.Equal(MenuScreen.MenuState.SelectZone, State(run));
-                Assert.Equal("Menu", Screen(run));
+                Assert.Equal(MenuScreen.MenuState.SelectZone, run.MenuState());
+                Assert.Equal("Menu", run.Screen());
 
                 run.Press(Keys.Up);
                 run.Press(Keys.Enter);
-                run.Until(() => Screen(run) == "LevelStart");
+                run.Until(() => run.Screen() == "LevelStart");
                 Assert.Equal(0, GameRunner.Get<int>(run.Game.levelStart, "zone"));
                 Assert.Equal(0, GameRunner.Get<int>(run.Game.levelStart, "level"));
             }
@@ -212,7 +176,7 @@ namespace Inferno.Tests
                 Type(run, run.Game.passwords[1]);
                 Assert.Equal("Allowed", Access(run));
                 Assert.True(run.Game.storageManager.PlayerData.zonesAvailable[1]);
-                run.Until(() => Screen(run) == "LevelStart");
+                run.Until(() => run.Screen() == "LevelStart");
                 Assert.Equal(1, GameRunner.Get<int>(run.Game.levelStart, "zone"));
             }
         }
@@ -245,19 +209,19 @@ namespace Inferno.Tests
                 Type(run, run.Game.cheatPassword);
                 Assert.Equal("Denied", Access(run));
                 Assert.False(run.Game.CheatMode);
-                run.Until(() => State(run) == MenuScreen.MenuState.MenuScreen);
-                Assert.Equal("Menu", Screen(run));
+                run.Until(() => run.MenuState() == MenuScreen.MenuState.MenuScreen);
+                Assert.Equal("Menu", run.Screen());
 
                 run.Press(Keys.Enter);
                 run.Press(Keys.X);
-                held.Add(Keys.LeftShift);
+                GameRunner.HeldKeys.Add(Keys.LeftShift);
                 try
                 {
                     Type(run, run.Game.cheatPassword);
                 }
                 finally
                 {
-                    held.Remove(Keys.LeftShift);
+                    GameRunner.HeldKeys.Remove(Keys.LeftShift);
                 }
                 Assert.True(run.Game.CheatMode);
             }
@@ -271,7 +235,7 @@ namespace Inferno.Tests
                 ToMenu(run);
                 PressDown(run, 2);
                 run.Press(Keys.Enter);
-                Assert.Equal(MenuScreen.MenuState.Settings, State(run));
+                Assert.Equal(MenuScreen.MenuState.Settings, run.MenuState());
 
                 run.Press(Keys.Enter);
                 Assert.False(run.Game.audioManager.SoundEnabled);
@@ -285,7 +249,7 @@ namespace Inferno.Tests
                 Assert.True(run.Game.Vibrate);
 
                 run.Press(Keys.Back);
-                Assert.Equal(MenuScreen.MenuState.MenuScreen, State(run));
+                Assert.Equal(MenuScreen.MenuState.MenuScreen, run.MenuState());
             }
         }
 
@@ -297,14 +261,14 @@ namespace Inferno.Tests
                 ToMenu(run);
                 PressDown(run, 3);
                 run.Press(Keys.Enter);
-                Assert.Equal(MenuScreen.MenuState.Highscores, State(run));
+                Assert.Equal(MenuScreen.MenuState.Highscores, run.MenuState());
                 run.Until(() => run.Game.storageManager.LoadedHighscores);
                 Highscores defaults = new Highscores();
                 Assert.Equal(defaults.names, run.Game.storageManager.Highscores.names);
                 Assert.Equal(defaults.scores, run.Game.storageManager.Highscores.scores);
 
                 run.Press(Keys.Enter);
-                Assert.Equal(MenuScreen.MenuState.MenuScreen, State(run));
+                Assert.Equal(MenuScreen.MenuState.MenuScreen, run.MenuState());
             }
         }
 
@@ -316,15 +280,15 @@ namespace Inferno.Tests
                 ToMenu(run);
                 PressDown(run, 4);
                 run.Press(Keys.Enter);
-                run.Until(() => Screen(run) == "Information" && GameRunner.Get<int>(run.Game.gameInfo, "t") == 1);
+                run.Until(() => run.Screen() == "Information" && GameRunner.Get<int>(run.Game.gameInfo, "t") == 1);
 
                 for (int page = 1; page <= 13; page++)
                 {
                     Assert.Equal(page, Convert.ToInt32(GameRunner.Get<object>(run.Game.gameInfo, "state")));
                     run.Press(Keys.Enter);
                 }
-                run.Until(() => Screen(run) == "Menu");
-                Assert.Equal(MenuScreen.MenuState.MenuScreen, State(run));
+                run.Until(() => run.Screen() == "Menu");
+                Assert.Equal(MenuScreen.MenuState.MenuScreen, run.MenuState());
             }
         }
 
@@ -336,11 +300,11 @@ namespace Inferno.Tests
                 ToMenu(run);
                 PressDown(run, 5);
                 run.Press(Keys.Enter);
-                Assert.Equal(MenuScreen.MenuState.Credits, State(run));
+                Assert.Equal(MenuScreen.MenuState.Credits, run.MenuState());
                 run.Frames(10);
-                Assert.Equal(MenuScreen.MenuState.Credits, State(run));
+                Assert.Equal(MenuScreen.MenuState.Credits, run.MenuState());
                 run.Press(Keys.Enter);
-                Assert.Equal(MenuScreen.MenuState.MenuScreen, State(run));
+                Assert.Equal(MenuScreen.MenuState.MenuScreen, run.MenuState());
             }
         }
 
@@ -351,10 +315,10 @@ namespace Inferno.Tests
             {
                 ToMenu(run);
                 bool marketplace = false;
-                new Watch(run.Game, () => marketplace |= Guide.IsVisible && State(run) == MenuScreen.MenuState.BuyFullGame);
+                new Watch(run.Game, () => marketplace |= Guide.IsVisible && run.MenuState() == MenuScreen.MenuState.BuyFullGame);
                 PressDown(run, 6);
                 run.Press(Keys.Enter);
-                run.Until(() => State(run) == MenuScreen.MenuState.MenuScreen);
+                run.Until(() => run.MenuState() == MenuScreen.MenuState.MenuScreen);
 
                 Assert.True(marketplace);
                 Assert.False(run.Game.purchaseManager.InProgress);
@@ -379,16 +343,16 @@ namespace Inferno.Tests
                 new Watch(run.Game, () =>
                 {
                     purchase |= run.Game.purchaseManager.InProgress;
-                    highscoreEntry |= State(run) == MenuScreen.MenuState.EnterHighscore;
+                    highscoreEntry |= run.MenuState() == MenuScreen.MenuState.EnterHighscore;
                 });
                 run.Press(Keys.Enter);
                 run.Until(() => !run.Game.purchaseManager.InProgress);
                 Assert.True(purchase);
                 Assert.True(Guide.IsTrialMode);
-                Assert.Equal("LevelStart", Screen(run));
+                Assert.Equal("LevelStart", run.Screen());
 
                 run.Press(Keys.B);
-                run.Until(() => Screen(run) == "Menu" && State(run) == MenuScreen.MenuState.MenuScreen);
+                run.Until(() => run.Screen() == "Menu" && run.MenuState() == MenuScreen.MenuState.MenuScreen);
                 Assert.True(highscoreEntry);
             }
         }
@@ -405,7 +369,7 @@ namespace Inferno.Tests
                 Assert.False(GameRunner.Get<bool>(run.Game.levelStart, "trialMode"));
 
                 run.Press(Keys.B);
-                run.Until(() => State(run) == MenuScreen.MenuState.MenuScreen);
+                run.Until(() => run.MenuState() == MenuScreen.MenuState.MenuScreen);
                 Guide.IsTrialMode = false;
                 try
                 {
@@ -461,7 +425,7 @@ namespace Inferno.Tests
                 // The trial stops the zone: back to the menu through the highscore entry
                 UntilLevelStartFadedIn(run);
                 run.Press(Keys.B);
-                run.Until(() => State(run) == MenuScreen.MenuState.MenuScreen && run.Game.storageManager.SavedHighscores);
+                run.Until(() => run.MenuState() == MenuScreen.MenuState.MenuScreen && run.Game.storageManager.SavedHighscores);
                 Assert.True(run.Game.storageManager.SavedPlayer);
             }
 
@@ -487,12 +451,12 @@ namespace Inferno.Tests
             {
                 ToMenu(run);
                 bool told = false;
-                new Watch(run.Game, () => told |= Guide.IsVisible && State(run) == MenuScreen.MenuState.SignedOut);
+                new Watch(run.Game, () => told |= Guide.IsVisible && run.MenuState() == MenuScreen.MenuState.SignedOut);
                 try
                 {
                     SignedInGamer.SignOut(PlayerIndex.One);
-                    Assert.Equal(MenuScreen.MenuState.SignedOut, State(run));
-                    run.Until(() => State(run) == MenuScreen.MenuState.PreLoad);
+                    Assert.Equal(MenuScreen.MenuState.SignedOut, run.MenuState());
+                    run.Until(() => run.MenuState() == MenuScreen.MenuState.PreLoad);
                     Assert.True(told);
                     Assert.False(run.Game.storageManager.LoadedPlayer);
 
