@@ -478,7 +478,15 @@ namespace Inferno {
                 Damage(gameTime, PlayerKill);
 
                 game.panel.Message = "ATTACKING ACTIVE SECURITY BEAMS IS FUTILE";
-                if(velocityX > 0) {
+                if(velocityY > 0) {
+                    direction = Direction.Up;
+                    velocityY = -MaxVelocity;
+                    sliding = false;
+                } else if(velocityY < 0) {
+                    direction = Direction.Down;
+                    velocityY = MaxVelocity;
+                    sliding = false;
+                } else if(velocityX > 0) {
                     direction = Direction.Left;
                     velocityX = -MaxVelocity;
                     sliding = false;

@@ -421,6 +421,14 @@ namespace Inferno.Tests
                 Assert.True(player.TileX < 4 * 64);     // thrown back
                 Assert.Contains(Get<List<Overlay>>(engine, "overlays"), o => o is Explosion);
 
+                // A beam met flying up throws the craft back down
+                engine.Map[2, 4] = engine.Map[4, 5];
+                player.ShieldTime = 0;
+                run.HoldUntil(() => player.Lives < 4, 200, Keys.Left, Keys.Up);
+                run.Frames(5);
+                Assert.Equal(2 * 64, player.TileX);
+                Assert.True(player.TileY > 4 * 64 + 32);
+
                 player.Lives = 1;
                 player.ShieldTime = 0;
                 run.HoldUntil(() => player.Lives == 0, 200, Keys.Right);
