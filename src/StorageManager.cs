@@ -179,12 +179,16 @@ namespace Inferno
             {
                 try
                 {
-                    Stream stream = container.OpenFile("highscores.xml", FileMode.Open);
-                    XmlSerializer serializer = new XmlSerializer(typeof(Highscores));
-                    highscores = (Highscores)serializer.Deserialize(stream);
-                    stream.Close();
+                    using (Stream stream = container.OpenFile("highscores.xml", FileMode.Open))
+                    {
+                        XmlSerializer serializer = new XmlSerializer(typeof(Highscores));
+                        highscores = (Highscores)serializer.Deserialize(stream);
+                    }
                 }
                 catch (FileNotFoundException)
+                {
+                }
+                catch (InvalidOperationException)
                 {
                 }
                 container.Dispose();
@@ -235,14 +239,18 @@ namespace Inferno
                     String gamertag = GetGamertagFromPlayerIndex();
                     if (gamertag != null)
                     {
-                        Stream stream = container.OpenFile(gamertag + ".xml", FileMode.Open);
-                        XmlSerializer serializer = new XmlSerializer(typeof(PlayerData));
-                        playerData = (PlayerData)serializer.Deserialize(stream);
-                        stream.Close();
+                        using (Stream stream = container.OpenFile(gamertag + ".xml", FileMode.Open))
+                        {
+                            XmlSerializer serializer = new XmlSerializer(typeof(PlayerData));
+                            playerData = (PlayerData)serializer.Deserialize(stream);
+                        }
                         Console.WriteLine("StorageManager: Loaded player '" + gamertag + "' data");
                     }
                 }
                 catch (FileNotFoundException)
+                {
+                }
+                catch (InvalidOperationException)
                 {
                 }
                 container.Dispose();

@@ -442,6 +442,19 @@ namespace Inferno.Tests
                 Assert.StartsWith(Gamer.SignedInGamers[PlayerIndex.One].Gamertag.ToUpper(), run.Game.storageManager.Highscores.names[0]);
                 Assert.Equal(1500000, run.Game.storageManager.Highscores.scores[1]);
             }
+
+            // Damaged files: the game starts on the defaults
+            foreach (string file in Directory.GetFiles(folder, "*.xml", SearchOption.AllDirectories))
+                File.WriteAllText(file, File.ReadAllText(file).Substring(0, 60));
+            using (GameRunner run = new GameRunner(folder))
+            {
+                ToMenu(run);
+                Assert.False(run.Game.storageManager.PlayerData.zonesAvailable[2]);
+                PressDown(run, 3);
+                run.Press(Keys.Enter);
+                run.Until(() => run.Game.storageManager.LoadedHighscores);
+                Assert.Equal(1500000, run.Game.storageManager.Highscores.scores[0]);
+            }
         }
 
         [Fact]
