@@ -206,11 +206,8 @@ namespace Inferno
 			if (music != null)
 			{
 				System.Console.WriteLine("AudioManager: Stopping song");
-				if (musicEnabled)
-				{
-					music.Stop(AudioStopOptions.Immediate);
-					music = null;
-				}
+				music.Stop(AudioStopOptions.Immediate);
+				music = null;
 			}
 		}
 
@@ -257,25 +254,26 @@ namespace Inferno
 			set
 			{
 				this.musicEnabled = value;
+				Cue tune = overrideMusic != null ? overrideMusic : music;
 				if (musicEnabled)
 				{
-					if (music != null)
+					if (tune != null)
 					{
-						if (music.IsPaused)
+						if (tune.IsPaused)
 						{
-							music.Resume();
+							tune.Resume();
 						}
-						else if (music.IsPrepared)
+						else if (tune.IsPrepared)
 						{
-							music.Play();
+							tune.Play();
 						}
 					}
 				}
 				else
 				{
-					if (music != null && music.IsPlaying)
+					if (tune != null && tune.IsPlaying)
 					{
-						music.Pause();
+						tune.Pause();
 					}
 				}
 			}
