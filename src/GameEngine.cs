@@ -701,9 +701,9 @@ namespace Inferno
         public bool GetMapSquareAccess(int x, int y, Direction direction, bool isRobot)
         {
             // Check map boundaries
-            if (x < 0 || x > Width)
+            if (x < 0 || x >= Width)
                 return false;
-            if (y < 0 || y > Height)
+            if (y < 0 || y >= Height)
                 return false;
 
             // Get map tile
@@ -714,7 +714,7 @@ namespace Inferno
                     // Check robot doesn't overlap doors
                     if (direction == Direction.Right)
                     {
-                        if (x == Width)
+                        if (x == Width - 1)
                             return false;
                         if (game.tileManager.Characteristics[Map[x + 1, y] & 0xff].Door == true)
                             return false;
