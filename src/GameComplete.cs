@@ -49,6 +49,8 @@ namespace Inferno
 			this.game.audioManager.PlayTune(AudioManager.Tune.EndMusic);
 			this.screen = 1;
 			this.screenTickStartSet = false;
+			this.subScreen = 0;
+			this.subScreenTickStartSet = false;
 			this.hasLooped = false;
 			this.shuttingDown = false;
 			foreach (SignedInGamer gamer in Gamer.SignedInGamers)
