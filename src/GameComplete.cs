@@ -55,7 +55,7 @@ namespace Inferno
 			this.shuttingDown = false;
 			foreach (SignedInGamer gamer in Gamer.SignedInGamers)
 			{
-				gamer.Presence.PresenceMode = (GamerPresenceMode)50;
+				gamer.Presence.PresenceMode = GamerPresenceMode.WonTheGame;
 			}
 		}
 

@@ -122,7 +122,7 @@ namespace Inferno
                 // Bonus game never runs out of time
                 foreach (SignedInGamer gamer in Gamer.SignedInGamers)
                 {
-                    gamer.Presence.PresenceMode = (GamerPresenceMode)32;
+                    gamer.Presence.PresenceMode = GamerPresenceMode.OnARoll;
                 }
 
                 game.audioManager.PlayTune(AudioManager.Tune.BonusComplete);
@@ -149,7 +149,7 @@ namespace Inferno
                     
                     foreach (SignedInGamer gamer in Gamer.SignedInGamers)
                     {
-                        gamer.Presence.PresenceMode = (GamerPresenceMode)32;
+                        gamer.Presence.PresenceMode = GamerPresenceMode.OnARoll;
                     }
 
                     scores[1] = pickupCount * PickupBonus;

@@ -86,7 +86,7 @@ namespace Inferno
             // Change the presence mode of each signed-in gamer
             foreach (SignedInGamer gamer in Gamer.SignedInGamers)
             {
-                gamer.Presence.PresenceMode = (GamerPresenceMode)47;
+                gamer.Presence.PresenceMode = GamerPresenceMode.StartingGame;
             }
         }
 

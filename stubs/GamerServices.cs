@@ -14,17 +14,19 @@ using System.Threading;
 namespace Microsoft.Xna.Framework.GamerServices
 {
     /// <summary>
-    /// Presence modes the game shows (values as XNA had them; the game also
-    /// casts 32 OnARoll, 47 StartingGame and 50 WonTheGame)
+    /// Presence modes the game shows (values as XNA had them)
     /// </summary>
     public enum GamerPresenceMode
     {
         Level = 9,
+        OnARoll = 32,
         InCombat = 33,
         BattlingBoss = 34,
         AtMenu = 46,
+        StartingGame = 47,
         Paused = 48,
         GameOver = 49,
+        WonTheGame = 50,
         ConfiguringSettings = 51,
         FoundSecret = 58
     }
