@@ -385,21 +385,21 @@ namespace Inferno {
 
                 case GameEngine.ObjectSpeedup:
                     sound = AudioManager.Sound.PickupSpeedup;
-                    increase = ScoreIncrease.Key;
+                    increase = ScoreIncrease.Thruster;
                     game.panel.Message = "TURBO THRUSTER UPGRADE";
                     accel = AccelerationFast;
                     break;
 
                 case GameEngine.ObjectPower:
                     sound = AudioManager.Sound.PickupPower;
-                    increase = ScoreIncrease.Key;
+                    increase = ScoreIncrease.Extinguisher;
                     game.panel.Message = "PLASMA EXTINGUISHER UPGRADE";
                     extinguisher = 2;
                     break;
 
                 case GameEngine.ObjectLaser:
                     sound = AudioManager.Sound.PickupLaser;
-                    increase = ScoreIncrease.Coolant;
+                    increase = ScoreIncrease.Laser;
                     game.panel.Message = "THREE PLASMA LASER BLASTS";
                     plasma = 3;
                     break;
@@ -428,7 +428,7 @@ namespace Inferno {
                     if((game.gameEngine.Objects[x, y] & 1) == 1)
                         increase = ScoreIncrease.MetalBit1;
                     else
-                        increase = ScoreIncrease.Shield;
+                        increase = ScoreIncrease.MetalBit2;
                     pickupCount++;
                     break;
 
@@ -438,15 +438,15 @@ namespace Inferno {
                     energy = DefaultEnergy;
                     game.panel.Message = "EXTRA ENERGY CELLS";
                     if((game.gameEngine.Objects[x, y] & 1) == 1)
-                        increase = ScoreIncrease.Key;
+                        increase = ScoreIncrease.Energy1;
                     else
-                        increase = ScoreIncrease.Coolant;
+                        increase = ScoreIncrease.Energy2;
                     break;
 
                 case GameEngine.ObjectExtraLife1:
                 case GameEngine.ObjectExtraLife2:
                     sound = AudioManager.Sound.PickupLife;
-                    increase = ScoreIncrease.Shield;
+                    increase = ScoreIncrease.Life;
                     game.panel.Message = "EXTRA LAYER OF ARMOUR !";
                     if(lives < MaxLives)
                         lives++;
