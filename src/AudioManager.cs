@@ -139,7 +139,7 @@ namespace Inferno
 			{
 				music.Stop(AudioStopOptions.Immediate);
 			}
-			System.Console.WriteLine("AudioManager: Starting tune " + tune);
+			Console.WriteLine("AudioManager: Starting tune " + tune);
 			music = soundBank.GetCue((tunes[(int)tune]));
 			if (musicEnabled)
 			{
@@ -156,7 +156,7 @@ namespace Inferno
 			overrideMusic = soundBank.GetCue((tunes[(int)tune]));
 			if (musicEnabled)
 			{
-				System.Console.WriteLine("AudioManager: Playing override song " + tune);
+				Console.WriteLine("AudioManager: Playing override song " + tune);
 				overrideMusic.Play();
 			}
 		}
@@ -165,7 +165,7 @@ namespace Inferno
 		{
 			if (overrideMusic != null)
 			{
-				System.Console.WriteLine("AudioManager: Pausing override song");
+				Console.WriteLine("AudioManager: Pausing override song");
 				if (musicEnabled)
 				{
 					overrideMusic.Pause();
@@ -173,7 +173,7 @@ namespace Inferno
 			}
 			else if (music != null)
 			{
-				System.Console.WriteLine("AudioManager: Pausing song");
+				Console.WriteLine("AudioManager: Pausing song");
 				if (musicEnabled)
 				{
 					music.Pause();
@@ -185,7 +185,7 @@ namespace Inferno
 		{
 			if (overrideMusic != null)
 			{
-				System.Console.WriteLine("AudioManager: Resuming override song");
+				Console.WriteLine("AudioManager: Resuming override song");
 				if (musicEnabled)
 				{
 					overrideMusic.Resume();
@@ -193,7 +193,7 @@ namespace Inferno
 			}
 			else if (music != null)
 			{
-				System.Console.WriteLine("AudioManager: Resuming song");
+				Console.WriteLine("AudioManager: Resuming song");
 				if (musicEnabled)
 				{
 					music.Resume();
@@ -205,7 +205,7 @@ namespace Inferno
 		{
 			if (music != null)
 			{
-				System.Console.WriteLine("AudioManager: Stopping song");
+				Console.WriteLine("AudioManager: Stopping song");
 				music.Stop(AudioStopOptions.Immediate);
 				music = null;
 			}
@@ -215,7 +215,7 @@ namespace Inferno
 		{
 			if (overrideMusic != null)
 			{
-				System.Console.WriteLine("AudioManager: Stopping override song");
+				Console.WriteLine("AudioManager: Stopping override song");
 				overrideMusic.Stop(AudioStopOptions.Immediate);
 				overrideMusic = null;
 			}

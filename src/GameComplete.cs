@@ -167,8 +167,8 @@ namespace Inferno
 			{
 				int x = (graphics.GraphicsDevice.Viewport.Width - this.endPics[this.screen].Width) / 2;
 				int y = 2 * (textHeight - 50);
-				Microsoft.Xna.Framework.Color color = Microsoft.Xna.Framework.Color.Green;
-				spriteBatch.Draw(this.endPics[this.screen], new Vector2(x, y), Microsoft.Xna.Framework.Color.White);
+				Color color = Color.Green;
+				spriteBatch.Draw(this.endPics[this.screen], new Vector2(x, y), Color.White);
 				switch (this.screen)
 				{
 				case 1:
@@ -183,7 +183,7 @@ namespace Inferno
 						{
 							texture = game.tileManager.GetEndAnim1Texture(1, out src);
 						}
-						spriteBatch.Draw(texture, new Vector2(x + 96, y + 40), src, Microsoft.Xna.Framework.Color.White);
+						spriteBatch.Draw(texture, new Vector2(x + 96, y + 40), src, Color.White);
 						game.textRenderer.DrawText(
 							color,
 							graphics.GraphicsDevice.Viewport.Width / 2,
@@ -200,10 +200,10 @@ namespace Inferno
 						if (this.subScreen > 8 && this.subScreen < 19)
 						{
 							texture = game.tileManager.GetEndAnim2Texture(this.subScreen - 8, out src);
-							spriteBatch.Draw(texture, new Vector2(x + 64, y), src, Microsoft.Xna.Framework.Color.White);
+							spriteBatch.Draw(texture, new Vector2(x + 64, y), src, Color.White);
 						}
 						texture = game.tileManager.GetEndAnim2aTexture(this.subScreen % 2, out src);
-						spriteBatch.Draw(texture, new Vector2(x + 64, y + 86), src, Microsoft.Xna.Framework.Color.White);
+						spriteBatch.Draw(texture, new Vector2(x + 64, y + 86), src, Color.White);
 						game.textRenderer.DrawText(
 							color,
 							graphics.GraphicsDevice.Viewport.Width / 2,
@@ -220,7 +220,7 @@ namespace Inferno
 						if (this.subScreen > 6 && this.subScreen < 18)
 						{
 							texture = game.tileManager.GetEndAnim3Texture(this.subScreen - 6, out src);
-							spriteBatch.Draw(texture, new Vector2(x + 64, y + 32), src, Microsoft.Xna.Framework.Color.White);
+							spriteBatch.Draw(texture, new Vector2(x + 64, y + 32), src, Color.White);
 						}
 						game.textRenderer.DrawText(
 							color,
@@ -238,7 +238,7 @@ namespace Inferno
 						if (this.subScreen > 6 && this.subScreen < 16)
 						{
 							texture = game.tileManager.GetEndAnim4Texture(this.subScreen - 6, out src);
-							spriteBatch.Draw(texture, new Vector2(x + 64, y + 32), src, Microsoft.Xna.Framework.Color.White);
+							spriteBatch.Draw(texture, new Vector2(x + 64, y + 32), src, Color.White);
 						}
 						game.textRenderer.DrawText(
 							color,
@@ -261,7 +261,7 @@ namespace Inferno
 				if (this.hasLooped)
 				{
 					game.textRenderer.DrawText(
-						Microsoft.Xna.Framework.Color.Yellow,
+						Color.Yellow,
 						this.game.graphics.GraphicsDevice.Viewport.Width / 2,
 						this.game.graphics.GraphicsDevice.Viewport.Height - 160,
 						"PRESS     TO CONTINUE",
@@ -271,7 +271,7 @@ namespace Inferno
 						new Vector2(
 							this.game.graphics.GraphicsDevice.Viewport.Width / 2 - 24 - 11,
 							this.game.graphics.GraphicsDevice.Viewport.Height - 160 + 7 - 11),
-						Microsoft.Xna.Framework.Color.White);
+						Color.White);
 				}
 			}
 			else
@@ -285,12 +285,12 @@ namespace Inferno
 						576,
 						448));
 				game.textRenderer.DrawText(
-					Microsoft.Xna.Framework.Color.Yellow,
+					Color.Yellow,
 					88,
 					yStart,
 					"            WELL DONE AND CONGRATULATIONS!",
 					TextRenderer.Align.Left);
-				Microsoft.Xna.Framework.Color green = Microsoft.Xna.Framework.Color.Green;
+				Color green = Color.Green;
 				game.textRenderer.DrawText(
 					green,
 					88,
@@ -364,19 +364,19 @@ namespace Inferno
 					"HAVE DROPPED.",
 					TextRenderer.Align.Left);
 				game.textRenderer.DrawText(
-					Microsoft.Xna.Framework.Color.Yellow,
+					Color.Yellow,
 					88,
 					yStart = yStart + 32,
 					"TVOD-1 IS AGAIN PEACEFUL - AND ALLUM IS ONCE AGAIN SAFE.",
 					TextRenderer.Align.Left);
 				game.textRenderer.DrawText(
-					Microsoft.Xna.Framework.Color.Yellow,
+					Color.Yellow,
 					88,
 					yStart = yStart + 32,
 					"          THANK YOU - YOU ARE A TRUE HERO.",
 					TextRenderer.Align.Left);
 				game.textRenderer.DrawText(
-					Microsoft.Xna.Framework.Color.Yellow,
+					Color.Yellow,
 					this.game.graphics.GraphicsDevice.Viewport.Width / 2,
 					this.game.graphics.GraphicsDevice.Viewport.Height - 96,
 					"PRESS     TO CONTINUE",
@@ -386,7 +386,7 @@ namespace Inferno
 					new Vector2(
 						this.game.graphics.GraphicsDevice.Viewport.Width / 2 - 24 - 11,
 						this.game.graphics.GraphicsDevice.Viewport.Height - 96 + 7 - 11),
-					Microsoft.Xna.Framework.Color.White);
+					Color.White);
 			}
 			game.whiten.Draw(gameTime);
 			if (this.shuttingDown)

@@ -24,13 +24,13 @@ namespace Inferno
 		}
 
 		public virtual void Update(GameTime gameTime)
-		{ throw new System.Exception("Update method wasn't implemented!"); }
+		{ throw new Exception("Update method wasn't implemented!"); }
 
 		public virtual bool Expired
-		{ get { throw new System.Exception("Expired method wasn't implemented!"); } }
+		{ get { throw new Exception("Expired method wasn't implemented!"); } }
 
 		public virtual Texture2D GetTexture(out Rectangle src)
-		{ throw new System.Exception("GetTexture method wasn't implemented!"); }
+		{ throw new Exception("GetTexture method wasn't implemented!"); }
 
 		public int DrawX
 		{ get { return drawX; } }
