@@ -186,7 +186,7 @@ namespace Inferno
 					// Detect if the end of the description has been reached.
 					if (gameInfo[endDescY] == "@")
 					{
-						game.gameState.SetState(1);
+						game.gameState.SetState(GameState.GameStateType.Menu);
 					}
 					else
 					{

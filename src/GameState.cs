@@ -78,9 +78,9 @@ namespace Inferno
             ChangeScreen(stateScreens[(int)state]);
         }
 
-        public void SetState(int state)
+        public void SetState(GameStateType type)
         {
-            ChangeScreen(typeScreens[state]);
+            ChangeScreen(typeScreens[(int)type]);
         }
 
         private void ChangeScreen(Screen next)

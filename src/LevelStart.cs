@@ -153,7 +153,7 @@ namespace Inferno
                         purchasing = false;
                         if (!Guide.IsTrialMode) // Purchase has completed
                         {
-                             game.gameState.SetState((int)GameState.GameStateType.Loading);
+                             game.gameState.SetState(GameState.GameStateType.Loading);
                         }
                     }
                 }
@@ -163,7 +163,7 @@ namespace Inferno
                     if (!game.TrialModeDisabled && Guide.IsTrialMode)
                     {                    
                         game.menuScreen.SetMenuState(MenuScreen.MenuState.EnterHighscore);
-                        game.gameState.SetState((int)GameState.GameStateType.Menu);
+                        game.gameState.SetState(GameState.GameStateType.Menu);
                     }
                 }
 
@@ -186,7 +186,7 @@ namespace Inferno
                             else
                             {
                                 game.gameEngine.SetLevel(zone, level);
-                                game.gameState.SetState((int)GameState.GameStateType.Game);
+                                game.gameState.SetState(GameState.GameStateType.Game);
                             }
                         }
                     }
