@@ -140,7 +140,7 @@ namespace Inferno
 				music.Stop(AudioStopOptions.Immediate);
 			}
 			Console.WriteLine("AudioManager: Starting tune " + tune);
-			music = soundBank.GetCue((tunes[(int)tune]));
+			music = soundBank.GetCue(tunes[(int)tune]);
 			if (musicEnabled)
 			{
 				music.Play();
@@ -153,7 +153,7 @@ namespace Inferno
 			{
 				music.Pause();
 			}
-			overrideMusic = soundBank.GetCue((tunes[(int)tune]));
+			overrideMusic = soundBank.GetCue(tunes[(int)tune]);
 			if (musicEnabled)
 			{
 				Console.WriteLine("AudioManager: Playing override song " + tune);
@@ -235,7 +235,7 @@ namespace Inferno
 
 		public Cue PlaySound(Sound sound)
 		{
-			Cue soundInstance = soundBank.GetCue((sounds[(int)sound]));
+			Cue soundInstance = soundBank.GetCue(sounds[(int)sound]);
 			if (soundEnabled)
 			{
 				soundInstance.Play();

@@ -687,7 +687,7 @@ namespace Inferno
                 return;
 
             Bonus bonus = new Bonus(game, score, gameTime.TotalGameTime.Ticks,
-                player.DrawX + -8, player.DrawY + -8);
+                player.DrawX - 8, player.DrawY - 8);
             overlays.Add(bonus);
         }
 
@@ -900,7 +900,7 @@ namespace Inferno
             foreach (Lava item in lava)
             {
                 if (item.X == x && item.Y == y)
-                    exist = true; ;
+                    exist = true;
             }
 
             if (exist == false)
@@ -957,15 +957,15 @@ namespace Inferno
             {
                 int startframe = lava[i].UpdateSubtile();
 
-                int dwordMask = (map[lava[i].X, lava[i].Y] & 0xff);
+                int tile = (map[lava[i].X, lava[i].Y] & 0xff);
 
-                if (dwordMask > 0 && dwordMask < 16)
+                if (tile > 0 && tile < 16)
                 {
-                    map[lava[i].X, lava[i].Y] = (startframe << 8) | dwordMask;
+                    map[lava[i].X, lava[i].Y] = (startframe << 8) | tile;
                 }
                 else
                 {
-                    throw new Exception(string.Format("Not a lava tile!"));
+                    throw new Exception("Not a lava tile!");
                 }
 
                 if (lava[i].Stopped)
@@ -1284,16 +1284,16 @@ namespace Inferno
                             player.ShieldTime = 360;
                             break;
                         case MenuPosition.RedKey:
-                            player.HasKeyCards[(int)KeyCard.Red] = player.HasKeyCards[(int)KeyCard.Red] ? false : true;
+                            player.HasKeyCards[(int)KeyCard.Red] = !player.HasKeyCards[(int)KeyCard.Red];
                             break;
                         case MenuPosition.YellowKey:
-                            player.HasKeyCards[(int)KeyCard.Yellow] = player.HasKeyCards[(int)KeyCard.Yellow] ? false : true;
+                            player.HasKeyCards[(int)KeyCard.Yellow] = !player.HasKeyCards[(int)KeyCard.Yellow];
                             break;
                         case MenuPosition.GreenKey:
-                            player.HasKeyCards[(int)KeyCard.Green] = player.HasKeyCards[(int)KeyCard.Green] ? false : true;
+                            player.HasKeyCards[(int)KeyCard.Green] = !player.HasKeyCards[(int)KeyCard.Green];
                             break;
                         case MenuPosition.BlueKey:
-                            player.HasKeyCards[(int)KeyCard.Blue] = player.HasKeyCards[(int)KeyCard.Blue] ? false : true;
+                            player.HasKeyCards[(int)KeyCard.Blue] = !player.HasKeyCards[(int)KeyCard.Blue];
                             break;
                     }
                 }
@@ -1447,8 +1447,8 @@ namespace Inferno
                         if (exploScatter)
                         {
                             // Scattered explosion across map
-                            AddExplosion(gameTime, 3, game.gameEngine.Player.DrawX + game.random.Next(-32, 32) - 8,
-                                game.gameEngine.Player.DrawY + game.random.Next(-32, 32) - 8);
+                            AddExplosion(gameTime, 3, player.DrawX + game.random.Next(-32, 32) - 8,
+                                player.DrawY + game.random.Next(-32, 32) - 8);
                         }
                         else
                         {
@@ -1719,9 +1719,9 @@ namespace Inferno
             game.frameRenderer.DrawFrameShell(new Rectangle(0, 0, 640, 448));
             game.textRenderer.DrawText(Color.Green, game.graphics.GraphicsDevice.Viewport.Width / 2, game.graphics.GraphicsDevice.Viewport.Height - game.panel.Height - 64 + (14 / 2) + 2,
                 "USE     /     TO SCROLL, PRESS     TO RETURN TO THE GAME", TextRenderer.Align.Centre);
-            spriteBatch.Draw(buttonA, new Vector2(game.graphics.GraphicsDevice.Viewport.Width / 2 + 24 + 2, (float)(game.graphics.GraphicsDevice.Viewport.Height - game.panel.Height - 64 + 14 - 11 + 2)), Color.White);
-            spriteBatch.Draw(buttonDPad, new Vector2(game.graphics.GraphicsDevice.Viewport.Width / 2 - 24 * 6 + 2, (float)(game.graphics.GraphicsDevice.Viewport.Height - game.panel.Height - 64 + 14 - 11 + 2)), Color.White);
-            spriteBatch.Draw(buttonStick, new Vector2(game.graphics.GraphicsDevice.Viewport.Width / 2 - 24 * 8 + 2, (float)(game.graphics.GraphicsDevice.Viewport.Height - game.panel.Height - 64 + 14 - 11 + 2)), Color.White);
+            spriteBatch.Draw(buttonA, new Vector2(game.graphics.GraphicsDevice.Viewport.Width / 2 + 24 + 2, game.graphics.GraphicsDevice.Viewport.Height - game.panel.Height - 64 + 14 - 11 + 2), Color.White);
+            spriteBatch.Draw(buttonDPad, new Vector2(game.graphics.GraphicsDevice.Viewport.Width / 2 - 24 * 6 + 2, game.graphics.GraphicsDevice.Viewport.Height - game.panel.Height - 64 + 14 - 11 + 2), Color.White);
+            spriteBatch.Draw(buttonStick, new Vector2(game.graphics.GraphicsDevice.Viewport.Width / 2 - 24 * 8 + 2, game.graphics.GraphicsDevice.Viewport.Height - game.panel.Height - 64 + 14 - 11 + 2), Color.White);
         }
 
         public void Draw(GameTime gameTime)

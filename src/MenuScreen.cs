@@ -1936,7 +1936,7 @@ namespace Inferno
 			}
 			destRect.X = 0;
 			destRect.Y = this.titleOffsets[1];
-			destRect.Width = graphics.GraphicsDevice.Viewport.Width; ;
+			destRect.Width = graphics.GraphicsDevice.Viewport.Width;
             destRect.Height = this.titleOffsets[2] - this.titleOffsets[1];
 			sourceRect.X = 0;
 			sourceRect.Y = this.titleScreen.Height - sourceRect.Height;
