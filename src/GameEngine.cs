@@ -393,7 +393,7 @@ namespace Inferno
             height = mapData.Height;
             mapName = mapData.MapName;
 
-            timeRemaining = mapData.Time * DeathTime / 50;
+            timeRemaining = mapData.Time * TimeSpan.TicksPerSecond / 50;
 
             // Create our forcefield data
             forcefields = new List<Forcefield>();
@@ -1071,7 +1071,7 @@ namespace Inferno
                 {
                     if (zone == 4 && level == 1)
                     {
-                        if ((shutdownStart + KillTime) >= gameTime.TotalGameTime.Ticks)
+                        if ((shutdownStart + FinalBossTime) >= gameTime.TotalGameTime.Ticks)
                             return;
                     }
                     if ((shutdownStart + shutdownLength) >= gameTime.TotalGameTime.Ticks)
@@ -1272,7 +1272,7 @@ namespace Inferno
                             player.Plasma = 3;
                             break;
                         case MenuPosition.ResetTime:
-                            timeRemaining = game.zoneData[zone].GetMap(level).Time * DeathTime / 50;
+                            timeRemaining = game.zoneData[zone].GetMap(level).Time * TimeSpan.TicksPerSecond / 50;
                             break;
                         case MenuPosition.TurboThruster:
                             player.Speedup = true;
@@ -1281,7 +1281,7 @@ namespace Inferno
                             player.Extinguisher = 2;
                             break;
                         case MenuPosition.ElectronShield:
-                            player.ShieldTime = 360;
+                            player.ShieldTime = Player.ShieldPickupTime;
                             break;
                         case MenuPosition.RedKey:
                             player.HasKeyCards[(int)KeyCard.Red] = !player.HasKeyCards[(int)KeyCard.Red];
