@@ -569,19 +569,19 @@ namespace Inferno
                     // Check object layer for pickups
                     switch (objects[x, y])
                     {
-                        case 27:
-                        case 28:
-                        case 29:
-                        case 30:
-                        case 31:
-                        case 32:
-                        case 33:
-                        case 34:
-                        case 35:
-                        case 36:
-                        case 37:
-                        case 49:
-                        case 50:
+                        case ObjectPart1:
+                        case ObjectPart2:
+                        case ObjectPart3:
+                        case ObjectPart4:
+                        case ObjectPart5:
+                        case ObjectPart6:
+                        case ObjectPart7:
+                        case ObjectPart8:
+                        case ObjectPart9:
+                        case ObjectPart10:
+                        case ObjectPart11:
+                        case ObjectExit2:
+                        case ObjectExtraLife2:
                             pickupTotal++;
                             break;
                     }
