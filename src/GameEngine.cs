@@ -1427,10 +1427,10 @@ namespace Inferno
                     endColor = Color.White;
                     colourFade = 1.0f;
                     gameMap = true;
-                    int top = game.graphics.GraphicsDevice.Viewport.Width - 64;
-                    int bottom = game.graphics.GraphicsDevice.Viewport.Height - game.panel.Height - 64;
-                    miniMapLeft = top / 2 - player.X * 16 - 8;
-                    miniMapTop = bottom / 2 - player.Y * 16 - 8;
+                    int width = game.graphics.GraphicsDevice.Viewport.Width - 64;
+                    int height = game.graphics.GraphicsDevice.Viewport.Height - game.panel.Height - 64;
+                    miniMapLeft = width / 2 - player.X * 16 - 8;
+                    miniMapTop = height / 2 - player.Y * 16 - 8;
                     game.audioManager.PauseTune();
                     UpdatePresence();
                 }
